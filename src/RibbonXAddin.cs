@@ -1,6 +1,5 @@
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
-using Microsoft.Office.Tools.Ribbon;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -158,7 +157,7 @@ namespace frsip_plugin_for_2016
                     {
                         try
                         {
-                            string business = recipient.AddressEntry.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x0x3A08001F");
+                            string business = recipient.AddressEntry.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3A08001F");
                             if (business != null)
                             {
                                 callNumberName.Add("Business");

@@ -1,5 +1,4 @@
 using Microsoft.Office.Interop.Outlook;
-using Microsoft.Office.Tools.Ribbon;
 using System.Windows.Forms;
 
 namespace frsip_plugin_for_2016
