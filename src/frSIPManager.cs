@@ -92,7 +92,7 @@ namespace frsip_plugin_for_2016
 
             try
             {
-                HttpWebResponse resp = MakePost(url, res);
+                using HttpWebResponse resp = MakePost(url, res);
                 string jsonStr = new StreamReader(resp.GetResponseStream()).ReadToEnd();
                 JObject jsonObj = JObject.Parse(jsonStr);
                 if (resp.StatusCode != HttpStatusCode.OK)
@@ -160,7 +160,7 @@ namespace frsip_plugin_for_2016
             RestfulErrMsg = "";
             try
             {
-                HttpWebResponse resp = MakePost(url, para);
+                using HttpWebResponse resp = MakePost(url, para);
 
                 if (resp.StatusCode != HttpStatusCode.OK)
                 {
@@ -310,7 +310,7 @@ namespace frsip_plugin_for_2016
                     string url = "/RESTful/index.php/v1//post/frsipswitchboard/call/make";
                     string parameters = "to=" + WebUtility.UrlEncode(calleeNumber);
 
-                    HttpWebResponse resp = MakePost(url, parameters);
+                    using HttpWebResponse resp = MakePost(url, parameters);
 
                     if (resp.StatusCode != HttpStatusCode.OK)
                     {
