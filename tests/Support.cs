@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using Xunit;
 
@@ -97,7 +98,7 @@ namespace Tests
                 {
                     done.Add(form);
                     Action<Form> step = steps[next++];
-                    form.BeginInvoke(new Action(() => step(form)));
+                    Later(form, () => step(form));
                 }
                 else if (watch.Elapsed.TotalSeconds > 20)
                 {
@@ -105,9 +106,23 @@ namespace Tests
                 }
             };
             timer.Start();
+            failure = null;
             try { trigger(); }
             finally { timer.Dispose(); }
+            if (failure != null) ExceptionDispatchInfo.Capture(failure).Throw();
             Assert.Equal(steps.Length, next);
+        }
+
+        static Exception failure;
+
+        /// <summary>Runs a step from the form's message loop; a failure closes the form and fails the test.</summary>
+        public static void Later(Form form, Action step)
+        {
+            form.BeginInvoke(new Action(() =>
+            {
+                try { step(); }
+                catch (Exception e) { failure = failure ?? e; form.Close(); }
+            }));
         }
 
         /// <summary>The text of a message box.</summary>
