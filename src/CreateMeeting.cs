@@ -46,10 +46,10 @@ namespace frsip_plugin_for_2016
         {
             Text = "Virtual Meeting";
             Icon = Properties.Resources.Outlook_Plugin_Logo_32;
-            ClientSize = new Size(640, 620);
+            ClientSize = new Size(640, 640);
             StartPosition = FormStartPosition.CenterScreen;
             CallTo.Items.AddRange(new object[] { "My extension", "Audio Conference", "Video Conference", "SfB Video Gateway VMR" });
-            TableLayoutPanel fields = new TableLayoutPanel { Dock = DockStyle.Top, Height = 380, ColumnCount = 2 };
+            TableLayoutPanel fields = new TableLayoutPanel { Dock = DockStyle.Top, Height = 400, ColumnCount = 2 };
             Field(fields, "Meeting ID", MeetingId);
             Field(fields, "Organizer", username);
             Field(fields, "Company", company);

@@ -45,6 +45,7 @@ namespace frsip_plugin_for_2016
             results.Columns.Add("Emails", 180);
             results.Columns.Add("Numbers", 170);
             TableLayoutPanel top = new TableLayoutPanel { Dock = DockStyle.Top, Height = 30, ColumnCount = 2 };
+            top.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
             Button search = new Button { Text = "Search" };
             top.Controls.Add(searchBox);
             top.Controls.Add(search);

@@ -80,6 +80,16 @@ namespace Tests
             Find<Button>(host.ribbons.SelectedTab, id).PerformClick();
         }
 
+        public static Button Button(Control parent, string text)
+        {
+            return All(parent).OfType<Button>().Single(b => b.Text == text);
+        }
+
+        static IEnumerable<Control> All(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
         public static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true).Single();
