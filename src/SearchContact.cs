@@ -63,7 +63,7 @@ namespace frsip_plugin_for_2016
             search.Click += (s, e) => DoSearch();
             tree.AfterCheck += (s, e) =>
             {
-                ((ContactNode)e.Node.Tag).Check(e.Node.Checked);
+                Check(e.Node, e.Node.Checked);
                 BeginInvoke(new MethodInvoker(DoSearch));
             };
             ok.Click += (s, e) =>
@@ -74,6 +74,16 @@ namespace frsip_plugin_for_2016
                 }
             };
             Load += (s, e) => DoSearch();
+        }
+
+        /// <summary>A check or uncheck applies to the node's whole branch.</summary>
+        private static void Check(TreeNode node, bool check)
+        {
+            ((ContactNode)node.Tag).Check(check);
+            foreach (TreeNode child in node.Nodes)
+            {
+                Check(child, check);
+            }
         }
 
         public void DoSearch()
