@@ -118,3 +118,48 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    public class MeetingRuleTests
+    {
+        [Theory]
+        [InlineData("My extension", "", "&type=Extension")]
+        [InlineData("Audio Conference", "Sales bridge (8001)", "&type=Conference&conference=8001")]
+        [InlineData("Video Conference", "Video room A (9001)", "&type=Number&guestallownumber=9001")]
+        [InlineData("SfB Video Gateway VMR", "Nowhere", "&type=SFBGatewayVMR&sfbgatewayvmr=")]
+        [InlineData("Something else", "", "&autodialout=0")]
+        public void CallToLabelsAndRoomsAreSentAsServerValues(string callTo, string room, string ending)
+        {
+            Ui.NewHost().Close();
+            Pbx.Login();
+            var op = new VirtualMeetingOp();
+            op.LoadOptions();
+            op.Load();
+            op.formdata.CallTo = callTo;
+            op.formdata.ConfRoom = room;
+            op.formdata.Organizer = "Mary Jones (1002)";
+            op.formdata.AutoDialOutToOrganizer = "0";
+            string sent = op.formdata.FormData("x");
+            Assert.EndsWith(ending, sent);
+            Assert.Contains("&username=1002&", sent);
+        }
+
+        [Fact]
+        public void ServerIdsGoToTheAttendeesInTheOrderSent()
+        {
+            Ui.NewHost().Close();
+            Pbx.Login();
+            var op = new VirtualMeetingOp();
+            op.LoadOptions();
+            op.Load();
+            op.formdata.Name = "Order";
+            op.formdata.Attendee.Add(new Attendee { Id = null, Name = "First" });
+            op.formdata.Attendee.Add(new Attendee { Id = null, Name = "Second" });
+            Assert.Equal("success", op.CreateMeeting().result);
+            var stored = Newtonsoft.Json.Linq.JObject.Parse(frSIPManager.RestfulGet("/RESTful/index.php/virtualmeeting/virtualmeeting/" + op.formdata.Id, ""));
+            Assert.Equal(stored["attendees"].Select(a => (string)a["attendee_name"] + (string)a["id"]),
+                op.formdata.Attendee.Select(a => a.Name + a.Id));
+        }
+    }
+}

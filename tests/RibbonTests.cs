@@ -37,5 +37,23 @@ namespace Tests
             Assert.False(ribbon.ContactRecipient_GetVisible(new RibbonControl { Context = new Explorer() }));
             Assert.True(ribbon.MyTab_GetVisible(new RibbonControl { Context = new Explorer() }));
         }
+    
+        [Fact]
+        public void AboutShowsTheVersionAndACancelledSettingChangesNothing()
+        {
+            var host = Ui.NewHost();
+            Pbx.Login();
+            string about = null;
+            Ui.Drive(() => Ui.Click(host, "Microsoft.Outlook.Explorer", "About"), form => { about = Ui.Find<System.Windows.Forms.Label>(form, "nameLabel").Text; form.Close(); });
+            Assert.Equal("frsip_plugin_for_2016\nVersion 1.0.0.0", about);
+            Ui.Drive(() => Ui.Click(host, "Microsoft.Outlook.Explorer", "Setting"), form =>
+            {
+                Assert.Equal(Pbx.Url, Ui.Find<System.Windows.Forms.TextBox>(form, "server").Text);
+                Ui.Find<System.Windows.Forms.TextBox>(form, "server").Text = "elsewhere";
+                ((Setting)form).CancelButton.PerformClick();
+            });
+            Assert.Equal(Pbx.Url, frSIPManager.server);
+            host.Close();
+        }
     }
 }
