@@ -12,16 +12,14 @@ namespace Tests
     {
         const string Explorer = "Microsoft.Outlook.Explorer", Card = "Microsoft.Mso.IMLayerUI", ContactRibbon = "Microsoft.Outlook.Contact";
 
-        static HostForm Host()
-        {
-            var host = Ui.NewHost();
-            Pbx.Login();
-            return host;
-        }
-
         static object Contact(HostForm host, string name)
         {
             return host.items.Items.OfType<ContactItem>().First(c => c.FullName == name);
+        }
+
+        static string[] Labelled(Form panel)
+        {
+            return Ui.Rows(panel).Select(b => ((RibbonXAddin.NumBtnInfo)b.Tag).NumberName + " " + b.Name).ToArray();
         }
 
         /// <summary>The rows of the panel that a click opens, as "label number", then a call of what the box holds.</summary>
@@ -30,7 +28,7 @@ namespace Tests
             string[] rows = null;
             Ui.Drive(click, panel =>
             {
-                rows = Ui.Rows(panel).Select(b => ((RibbonXAddin.NumBtnInfo)b.Tag).NumberName + " " + b.Name).ToArray();
+                rows = Labelled(panel);
                 if (expectedTitle != null) Assert.Equal(expectedTitle, panel.Text);
                 if (type != null) Ui.Find<TextBox>(panel, "textBox1").Text = type;
                 Ui.Call(panel);
@@ -43,7 +41,7 @@ namespace Tests
         [InlineData("Microsoft.Outlook.Mail.Read")]
         public void ClickToCallDialsTheNumbersInTheSelectedText(string ribbonId)
         {
-            var host = Host();
+            var host = Ui.NewHost();
             host.items.SelectedIndex = 0;
             host.body.Select(0, host.body.Text.IndexOf("Thanks"));
             string[] rows = null;
@@ -64,7 +62,7 @@ namespace Tests
         [Fact]
         public void ContactsAreCalledFromTheListMenuAndTheContactCard()
         {
-            var host = Host();
+            var host = Ui.NewHost();
             host.items.SelectedItem = Contact(host, "Anna Berg");
             Assert.Equal(new[] { "Business +1 555 0100", "Mobile +1 555 0199" },
                 Panel(() => Ui.Click(host, Explorer, "MyContextMenuContactItem"), null, "Call to (Anna Berg)"));
@@ -82,7 +80,7 @@ namespace Tests
         [Fact]
         public void TheOpenContactIsCalledFromItsInspectorAndElsewhereANumberIsTyped()
         {
-            var host = Host();
+            var host = Ui.NewHost();
             host.items.SelectedItem = Contact(host, "Tom Hale");
             Assert.Equal(new[] { "Home (020) 7946 0018" }, Panel(() => Ui.Click(host, ContactRibbon, "MakeCallBtn")));
             Assert.Equal("CALL to=020 7946 0018", Pbx.LastCall());
@@ -99,11 +97,11 @@ namespace Tests
         [InlineData(2, "Business +1 555 0400")]
         public void SearchAndCallOffersTheNumbersOfThePickedEntry(int entry, params string[] expected)
         {
-            var host = Host();
+            var host = Ui.NewHost();
             string[] rows = null;
             Ui.Drive(() => Ui.Click(host, Explorer, "SearchAndCallBtn"),
                 names => { Ui.Find<ListBox>(names, "entries").SelectedIndex = entry; names.AcceptButton.PerformClick(); },
-                panel => { rows = Ui.Rows(panel).Select(b => ((RibbonXAddin.NumBtnInfo)b.Tag).NumberName + " " + b.Name).ToArray(); panel.Close(); });
+                panel => { rows = Labelled(panel); panel.Close(); });
             Assert.Equal(expected, rows);
             host.Close();
         }
@@ -111,7 +109,7 @@ namespace Tests
         [Fact]
         public void SearchAndCallSaysSoWhenTheEntryHasNoNumber()
         {
-            var host = Host();
+            var host = Ui.NewHost();
             string message = null;
             Ui.Drive(() => Ui.Click(host, Explorer, "SearchAndCallBtn"),
                 names => { Ui.Find<ListBox>(names, "entries").SelectedIndex = 3; names.AcceptButton.PerformClick(); },
@@ -123,7 +121,7 @@ namespace Tests
         [Fact]
         public void RecentCallsListTheCallsNewestFirstAndRedial()
         {
-            var host = Host();
+            var host = Ui.NewHost();
             host.items.SelectedItem = Contact(host, "Anna Berg");
             Panel(() => Ui.Click(host, Explorer, "MyContextMenuContactItem"));
             Pbx.Login("wrong");
@@ -148,7 +146,7 @@ namespace Tests
         [Fact]
         public void AddToContactOpensANewContactWithTheNumber()
         {
-            var host = Host();
+            var host = Ui.NewHost();
             host.items.SelectedIndex = 0;
             host.body.Select(0, host.body.Text.IndexOf(" or"));
             Ui.Drive(() => Ui.Click(host, Explorer, "ClickToCallBtn"),
@@ -163,7 +161,7 @@ namespace Tests
         [Fact]
         public void TheFirstCallAsksForTheLoginAndAWrongPasswordFails()
         {
-            var host = Host();
+            var host = Ui.NewHost();
             frSIPManager.server = frSIPManager.username = frSIPManager.password = "";
             try
             {

@@ -33,7 +33,6 @@ namespace Tests
         public void AMeetingIsCreatedWithAttendeesAndListedInTheManager()
         {
             var host = Ui.NewHost();
-            Pbx.Login();
             Ui.Drive(() => Ui.Click(host, Explorer, "CreateMeeting"), form =>
             {
                 var meeting = (CreateMeeting)form;
@@ -59,7 +58,6 @@ namespace Tests
         public void AMeetingFromACalendarSlotIsEditedAndRemoved()
         {
             var host = Ui.NewHost();
-            Pbx.Login();
             DateTime start = DateTime.Today.AddDays(1).AddHours(14).AddMinutes(30);
             host.Outlook.Explorer.CurrentView = new CalendarView { SelectedStartTime = start, SelectedEndTime = start.AddHours(1) };
             Ui.Drive(() => Ui.Click(host, Explorer, "CreateMeeting"), form =>
@@ -101,7 +99,6 @@ namespace Tests
         public void SavingWithoutATitleShowsTheServersErrorAndABadTimeIsTold()
         {
             var host = Ui.NewHost();
-            Pbx.Login();
             string error = null, time = null;
             Ui.Drive(() => Ui.Click(host, Explorer, "CreateMeeting"), form =>
             {
@@ -132,7 +129,6 @@ namespace Tests
         public void CallToLabelsAndRoomsAreSentAsServerValues(string callTo, string room, string ending)
         {
             Ui.NewHost().Close();
-            Pbx.Login();
             var op = new VirtualMeetingOp();
             op.LoadOptions();
             op.Load();
@@ -149,7 +145,6 @@ namespace Tests
         public void ServerIdsGoToTheAttendeesInTheOrderSent()
         {
             Ui.NewHost().Close();
-            Pbx.Login();
             var op = new VirtualMeetingOp();
             op.LoadOptions();
             op.Load();

@@ -42,7 +42,6 @@ namespace Tests
         public void AboutShowsTheVersionAndACancelledSettingChangesNothing()
         {
             var host = Ui.NewHost();
-            Pbx.Login();
             string about = null;
             Ui.Drive(() => Ui.Click(host, "Microsoft.Outlook.Explorer", "About"), form => { about = Ui.Find<System.Windows.Forms.Label>(form, "nameLabel").Text; form.Close(); });
             Assert.Equal("frsip_plugin_for_2016\nVersion 1.0.0.0", about);

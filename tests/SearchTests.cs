@@ -22,7 +22,6 @@ namespace Tests
         public void SearchFindsNamesNumbersAndEmailsInEachSourceUnlessItIsUnchecked()
         {
             var host = Ui.NewHost();
-            Pbx.Login();
             Ui.Drive(() => new SearchContact().ShowDialog(), form =>
             {
                 var search = (SearchContact)form;
@@ -74,7 +73,6 @@ namespace Tests
         public void ThePhonebookIsQueriedOnTheFirstSearchOrDownloadedWhenTheOptionIsSet()
         {
             Ui.NewHost().Close();
-            Pbx.Login();
             var node = new FrsipPhoneBookNode("User", UserAPI + "20", UserAPI + "1000");
             Assert.Empty(node.Items);
             Assert.Equal(new[] { "Paul Baker" }, node.Search("paul").Select().Select(c => c.FullName));

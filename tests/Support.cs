@@ -66,16 +66,17 @@ namespace Tests
     /// <summary>Drives the modal dialogs that a trigger opens, one step for each in turn.</summary>
     public static class Ui
     {
+        /// <summary>The host on the sample mailbox, logged in to the server stand-in.</summary>
         public static HostForm NewHost()
         {
             var host = new HostForm(Path.Combine(Pbx.Root, "stubs/Host/mailbox.json"));
             host.Show();
+            Pbx.Login();
             return host;
         }
 
-        public static void Click(HostForm host, string ribbonId, string id, object item = null)
+        public static void Click(HostForm host, string ribbonId, string id)
         {
-            if (item != null) host.items.SelectedItem = item;
             host.ribbons.SelectedTab = host.ribbons.TabPages[ribbonId];
             Find<Button>(host.ribbons.SelectedTab, id).PerformClick();
         }

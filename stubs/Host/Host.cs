@@ -105,11 +105,11 @@ namespace OutlookHost
                 page.Controls.Add(panel);
                 ribbons.TabPages.Add(page);
             }
+            if (items.Items.Count > 0) items.SelectedIndex = 0;
+            ShowItem();
             items.SelectedIndexChanged += (s, e) => ShowItem();
             entries.SelectedIndexChanged += (s, e) => RefreshVisible();
             ribbons.SelectedIndexChanged += (s, e) => RefreshVisible();
-            if (items.Items.Count > 0) items.SelectedIndex = 0;
-            ShowItem();
         }
 
         private object Call(string callback, object argument)
