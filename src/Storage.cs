@@ -11,7 +11,7 @@ namespace frsip_plugin_for_2016
     /// </summary>
     class Storage
     {
-        public static string password = "frSIP-plugin-res-key";
+        public static string password = "plugin-res-key";
 
         /// <summary>AES with a key derived from the given one; the random IV leads the Base64 text.</summary>
         public static string Encrypt(string key, string text)
