@@ -260,7 +260,7 @@ namespace frsip_plugin_for_2016
             // Set before the request, so a failed or empty response is not retried on later
             // searches.
             Loaded = true;
-            String file = frSIPManager.RestfulGet(String.Format(API, key), "");
+            String file = frSIPManager.RestfulGet(String.Format(API, System.Net.WebUtility.UrlEncode(key)), "");
             if (file != null && file != "")
             {
                 // A response whose count is 0 is ignored even if the list has entries.

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -115,22 +116,23 @@ namespace frsip_plugin_for_2016
                 op.Load();
                 startdate.Value = starttime;
                 stopdate.Value = stoptime;
-                starthourmin.Text = string.Format("{0:HH:mm}", starttime);
-                stophourmin.Text = string.Format("{0:HH:mm}", stoptime);
+                starthourmin.Text = string.Format(CultureInfo.InvariantCulture, "{0:HH:mm}", starttime);
+                stophourmin.Text = string.Format(CultureInfo.InvariantCulture, "{0:HH:mm}", stoptime);
                 if (username.Items.Count > 0)
                 {
                     username.SelectedIndex = 0;
+                }
+                // The snapshot that FormChanged compares with is taken of the filled form;
+                // Loadform takes its own.
+                if (TrySave())
+                {
+                    op.oldFormstring = op.formdata.FormData("");
                 }
             }
             else
             {
                 op.meetingID = meetingID;
                 op.Loadform(this);
-            }
-            // The snapshot that FormChanged compares with is taken of the filled form.
-            if (TrySave())
-            {
-                op.oldFormstring = op.formdata.FormData("");
             }
         }
 

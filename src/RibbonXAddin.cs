@@ -365,7 +365,12 @@ namespace frsip_plugin_for_2016
                 if (textBox1.Tag != null)
                 {
                     // Tag is null when the panel opened without numbers and no button was clicked.
-                    // ThisNumName then stays empty and is recorded as "Unknown".
+                    // ThisNumName then stays empty and is recorded as "Unknown". A recent call keeps
+                    // the name it was stored with.
+                    if (((NumBtnInfo)textBox1.Tag).Type == NumType.RECENTCALL)
+                    {
+                        ThisUserName = ((NumBtnInfo)textBox1.Tag).Name;
+                    }
                     if (((NumBtnInfo)textBox1.Tag).Number != textBox1.Lines[0])
                     {
                         ThisNumName = ((NumBtnInfo)textBox1.Tag).NumberName + "(edited)";
@@ -479,7 +484,7 @@ namespace frsip_plugin_for_2016
             button1.Name = "button1";
             button1.Size = new Size(90, 31);
             button1.Click += new EventHandler(Call_Click);
-            textBox1.TabIndex = 1;
+            button1.TabIndex = 1;
             button1.Image = Properties.Resources.Outlook_Plugin_Phone_Icon_small;
             button1.FlatStyle = FlatStyle.Flat;
             button1.FlatAppearance.BorderColor = Color.White;
@@ -679,6 +684,7 @@ namespace frsip_plugin_for_2016
                 newContact.BusinessTelephoneNumber = (string)form1.Tag;
                 newContact.Display();
             }
+            form1.Dispose();
         }
 
         /// <summary>

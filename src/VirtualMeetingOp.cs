@@ -189,12 +189,13 @@ namespace frsip_plugin_for_2016
             Location = form.conflocation.Text;
             description = form.Description.Text;
             // Builds "yyyy-MM-dd/HH:mm" from the date picker and the hour-minute box, for example
-            // "2024-03-05/14:30"; ParseExact throws if the box does not hold HH:mm.
-            string starttime = string.Format("{0:yyyy-MM-dd}/{1}", form.startdate.Value, form.starthourmin.Text);
-            string stoptime = string.Format("{0:yyyy-MM-dd}/{1}", form.stopdate.Value, form.stophourmin.Text);
+            // "2024-03-05/14:30"; ParseExact throws if the box does not hold HH:mm. The invariant
+            // culture writes and reads the date, slash and colon as they stand, whatever the locale.
+            string starttime = string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd}/{1}", form.startdate.Value, form.starthourmin.Text);
+            string stoptime = string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd}/{1}", form.stopdate.Value, form.stophourmin.Text);
             string format = "yyyy-MM-dd/HH:mm";
-            start = DateTime.ParseExact(starttime, format, CultureInfo.CurrentCulture);
-            end = DateTime.ParseExact(stoptime, format, CultureInfo.CurrentCulture);
+            start = DateTime.ParseExact(starttime, format, CultureInfo.InvariantCulture);
+            end = DateTime.ParseExact(stoptime, format, CultureInfo.InvariantCulture);
             // Local wall time goes to UTC and then into the server zone, so start and end hold
             // server wall-clock time. With local UTC+1 and server UTC-5, 14:30 becomes 08:30.
             start = TimeZoneInfo.ConvertTimeToUtc(start);
@@ -228,19 +229,22 @@ namespace frsip_plugin_for_2016
         {
             form.MeetingId.Text = Id;
             // The server username is mapped back to its display label; an unknown or empty
-            // Organizer throws KeyNotFoundException.
-            form.username.Text = options.usernamemap1[Organizer];
+            // Organizer, as in default data, leaves the box empty.
+            form.username.Text = options.usernamemap1.ContainsKey(Organizer) ? options.usernamemap1[Organizer] : "";
             form.confname.Text = Name;
             // Server times arrive as "yyyy-MM-dd HH:mm:ss" in server time and are turned back into
-            // local time for display, the reverse of Save.
+            // local time for display, the reverse of Save. Default data has no times and starts
+            // at the current server time.
+            starttime = starttime ?? string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm:ss}", TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, VirtualMeetingOp.servertimezone));
+            stoptime = stoptime ?? starttime;
             start = DateTime.ParseExact(starttime, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             end = DateTime.ParseExact(stoptime, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             start = TimeZoneInfo.ConvertTimeToUtc(start, VirtualMeetingOp.servertimezone);
             end = TimeZoneInfo.ConvertTimeToUtc(end, VirtualMeetingOp.servertimezone);
             form.startdate.Value = start.ToLocalTime();
             form.stopdate.Value = end.ToLocalTime();
-            form.starthourmin.Text = string.Format("{0:HH:mm}", start.ToLocalTime());
-            form.stophourmin.Text = string.Format("{0:HH:mm}", end.ToLocalTime());
+            form.starthourmin.Text = string.Format(CultureInfo.InvariantCulture, "{0:HH:mm}", start.ToLocalTime());
+            form.stophourmin.Text = string.Format(CultureInfo.InvariantCulture, "{0:HH:mm}", end.ToLocalTime());
             form.Description.Text = description;
             form.company.Text = Company;
             form.conflocation.Text = Location;
@@ -492,8 +496,8 @@ namespace frsip_plugin_for_2016
         }
 
         /// <summary>
-        /// Compares the current form's serialization with the snapshot taken in Load; the action is
-        /// empty in both so only form content is compared.
+        /// Compares the current form's serialization with the snapshot taken in Load or Loadform;
+        /// the action is empty in both so only form content is compared.
         /// </summary>
         public bool FormChanged()
         {
@@ -567,6 +571,10 @@ namespace frsip_plugin_for_2016
         {
             Load();
             formdata.Load(form);
+            // The snapshot is taken again of the filled form as Save reads it back, with labels
+            // and server times, so an unchanged form compares equal.
+            formdata.Save(form);
+            oldFormstring = formdata.FormData("");
         }
 
         public MeetingResult CreateMeeting()

@@ -88,7 +88,7 @@ namespace frsip_plugin_for_2016
             //request token first
             string url = "/RESTful/index.php/v1//post/api/token/request";
             string passStr = GetMd5Hash(GetMd5Hash(password) + "@taldaro");
-            string res = "username=" + username + "&data=" + passStr + "&" + "res=" + WebUtility.UrlEncode(Storage.Encrypt(Storage.password, password));
+            string res = "username=" + WebUtility.UrlEncode(username) + "&data=" + passStr + "&" + "res=" + WebUtility.UrlEncode(Storage.Encrypt(Storage.password, password));
 
             try
             {

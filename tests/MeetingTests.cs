@@ -85,6 +85,8 @@ namespace Tests
             }, form =>
             {
                 var meeting = (CreateMeeting)form;
+                meeting.op.formdata.Save(meeting);
+                Assert.False(meeting.op.FormChanged());
                 Assert.Equal(new object[] { "Slot review", "14:30", "15:30", "Audio Conference", "Board room (8002)", "Guest", true },
                     new object[] { meeting.confname.Text, meeting.starthourmin.Text, meeting.stophourmin.Text, meeting.CallTo.Text, meeting.confroomlist.Text,
                         meeting.dataGridView1.Rows[0].Cells[1].Value, meeting.dataGridView1.Rows[0].Cells[4].Value });
@@ -92,6 +94,31 @@ namespace Tests
                 meeting.conflocation.Text = "Somewhere";
                 Ui.Button(form, "Save").PerformClick();
             }, confirm => confirm.DialogResult = DialogResult.Yes);
+            host.Close();
+        }
+
+        [Fact]
+        public void AMeetingThatCannotBeFetchedOpensAsAnEmptyForm()
+        {
+            var host = Ui.NewHost();
+            var op = new VirtualMeetingOp();
+            op.LoadOptions();
+            op.Load();
+            op.formdata.Name = "Unreachable";
+            op.CreateMeeting();
+            Manager(host, mgr =>
+            {
+                ((VirtualMeetingMgr)mgr).meetings.Items.Cast<ListViewItem>().First(i => i.Text == "Unreachable").Selected = true;
+                Pbx.Login("wrong");
+                Ui.Button(mgr, "Edit").PerformClick();
+                Pbx.Login();
+                mgr.Close();
+            }, form =>
+            {
+                var meeting = (CreateMeeting)form;
+                Assert.Equal(new[] { "", "" }, new[] { meeting.confname.Text, meeting.username.Text });
+                form.Close();
+            });
             host.Close();
         }
 
