@@ -16,7 +16,7 @@ namespace frsip_plugin_for_2016
         public String FullName;
         public Dictionary<String, String> Emails;
         public Dictionary<String, String> Numbers;
-        public object _orginal;
+        public object _original;
         public ContactType Type;
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace frsip_plugin_for_2016
         /// </summary>
         private void LoadAddressEntry()
         {
-            AddressEntry addre = ((Microsoft.Office.Interop.Outlook.AddressEntry)_orginal);
+            AddressEntry addre = ((Microsoft.Office.Interop.Outlook.AddressEntry)_original);
             ContactItem contact = addre.GetContact();
             if (contact != null)
             {
@@ -105,9 +105,9 @@ namespace frsip_plugin_for_2016
         /// </summary>
         private void LoadFrsipContact()
         {
-            if (_orginal is Dictionary<string, string>)
+            if (_original is Dictionary<string, string>)
             {
-                Dictionary<string, string> contact = (Dictionary<string, string>)_orginal;
+                Dictionary<string, string> contact = (Dictionary<string, string>)_original;
                 FirstName = contact["firstname"];
                 LastName = contact["lastname"];
                 FullName = FirstName + " " + LastName;
@@ -126,27 +126,27 @@ namespace frsip_plugin_for_2016
         private void LoadContactItem()
         {
             ContactItem contact = null;
-            if (_orginal is ContactItem)
+            if (_original is ContactItem)
             {
-                contact = (ContactItem)_orginal;
+                contact = (ContactItem)_original;
             }
             LoadContactItem(contact);
         }
 
-        public ContactData(object orginal)
+        public ContactData(object original)
         {
             // The original is stored only so the loaders can read it, then cleared below so the
             // COM object or dictionary is not kept alive by this instance.
-            _orginal = orginal;
+            _original = original;
             Numbers = new Dictionary<String, String>();
             Emails = new Dictionary<String, String>();
             FirstName = LastName = FullName = "";
 
-            if (orginal is AddressEntry)
+            if (original is AddressEntry)
             {
                 LoadAddressEntry();
             }
-            else if (orginal is ContactItem)
+            else if (original is ContactItem)
             {
                 Type = ContactType.LocalContact;
                 LoadContactItem();
@@ -156,7 +156,7 @@ namespace frsip_plugin_for_2016
                 Type = ContactType.FrsipPhoneBook;
                 LoadFrsipContact();
             }
-            _orginal = null;
+            _original = null;
             // Source properties may return null. Contains() calls ToLower() on these without
             // checks, so they must be strings.
             if (FirstName == null) FirstName = "";

@@ -30,7 +30,7 @@ namespace frsip_plugin_for_2016
             public string Name;
             public string NumberName;
             public string Number;
-            public bool Mosue_entered = false;
+            public bool Mouse_entered = false;
             public NumType Type = NumType.CLICKTOCALL;
             public int index;
             public DateTime Calldate;
@@ -49,7 +49,7 @@ namespace frsip_plugin_for_2016
         private static Button button1;
         private static Label CallResultLabel;
 
-        private static int RencentCallMaxLen = 20;
+        private static int RecentCallMaxLen = 20;
         private static int ContactCallMaxLen = 40;
         private static int ClickCallMaxLen = 50;
         private List<string> recentCallUserName = new List<string>();
@@ -243,7 +243,7 @@ namespace frsip_plugin_for_2016
         /// in the same order, or Callform reads a result, name or date that belongs to another
         /// number.
         /// </summary>
-        private void UpdateRencentCalls(string number, bool call_result)
+        private void UpdateRecentCalls(string number, bool call_result)
         {
             int MAX_NUM = 10;
             // A number already in the list is removed from all five lists first, so a repeat call
@@ -379,7 +379,7 @@ namespace frsip_plugin_for_2016
                         ThisNumName = ((NumBtnInfo)textBox1.Tag).NumberName;
                     }
                 }
-                UpdateRencentCalls(textBox1.Lines[0], call_result);
+                UpdateRecentCalls(textBox1.Lines[0], call_result);
                 UpdateForm(textBox1.Lines[0], call_result);
             }
         }
@@ -395,7 +395,7 @@ namespace frsip_plugin_for_2016
         private void Btn_Hover(object sender, EventArgs e)
         {
             Button tb = (Button)sender;
-            ((NumBtnInfo)tb.Tag).Mosue_entered = true;
+            ((NumBtnInfo)tb.Tag).Mouse_entered = true;
             tb.BackColor = Color.FromArgb(240, 252, 253);
             tb.ForeColor = Color.FromArgb(253, 254, 254);
             tb.Refresh();
@@ -404,7 +404,7 @@ namespace frsip_plugin_for_2016
         private void Btn_Mouse_Leave(object sender, EventArgs e)
         {
             Button tb = (Button)sender;
-            ((NumBtnInfo)tb.Tag).Mosue_entered = false;
+            ((NumBtnInfo)tb.Tag).Mouse_entered = false;
             tb.BackColor = Color.FromArgb(253, 254, 254);
             tb.Refresh();
         }
@@ -433,17 +433,17 @@ namespace frsip_plugin_for_2016
 
         public void Callform(List<string> numbers)
         {
-            bool editbox_foucs = false;
+            bool editbox_focus = false;
             bool btn_focus = true;
             bool recentCall = false;
             if (numbers.Count == 0)
             {
-                editbox_foucs = true;
+                editbox_focus = true;
                 btn_focus = false;
             }
             else
             {
-                editbox_foucs = false;
+                editbox_focus = false;
                 btn_focus = true;
             }
 
@@ -453,7 +453,7 @@ namespace frsip_plugin_for_2016
             if (numbers.Equals(recentCalls))
             {
                 recentCall = true;
-                editbox_foucs = true;
+                editbox_focus = true;
                 btn_focus = false;
             }
             form1 = new Form();
@@ -659,7 +659,7 @@ namespace frsip_plugin_for_2016
             // Focus is set on Activated, since controls cannot take focus before the form is
             // shown. An empty list or recent-calls panel focuses the edit box; otherwise the Call
             // button gets focus.
-            if (editbox_foucs)
+            if (editbox_focus)
             {
                 form1.Activated += new EventHandler((a, e) => { textBox1.Focus(); });
             }
@@ -712,7 +712,7 @@ namespace frsip_plugin_for_2016
                 return;
             }
             SolidBrush text_br, text_br1;
-            if (info.Mosue_entered)
+            if (info.Mouse_entered)
             {
                 text_br = WhiteBrush;
                 text_br1 = WhiteBrush;
