@@ -27,7 +27,7 @@ namespace frsip_plugin_for_2016
         /// </summary>
         private void LoadAddressEntry()
         {
-            AddressEntry addre = ((Microsoft.Office.Interop.Outlook.AddressEntry)_original);
+            AddressEntry addre = (AddressEntry)_original;
             ContactItem contact = addre.GetContact();
             if (contact != null)
             {
@@ -50,7 +50,7 @@ namespace frsip_plugin_for_2016
                 }
                 else
                 {
-                    ExchangeDistributionList list = addre.GetExchangeDistributionList();
+                    addre.GetExchangeDistributionList();
                 }
             }
 

@@ -58,28 +58,28 @@ namespace frsip_plugin_for_2016
         /// </summary>
         public virtual ContactNode Search(String key)
         {
-            List<ContactNode> tmp = new List<ContactNode>();
+            List<ContactNode> children = new List<ContactNode>();
             foreach (ContactNode node in Childs)
             {
-                ContactNode tmp2 = node.Search(key);
-                if (tmp2 != null)
+                ContactNode child = node.Search(key);
+                if (child != null)
                 {
-                    tmp.Add(tmp2);
+                    children.Add(child);
                 }
             }
-            Childs = tmp;
-            List<ContactData> tmp3 = new List<ContactData>();
+            Childs = children;
+            List<ContactData> matches = new List<ContactData>();
             if (_checked)
             {
                 foreach (ContactData item in Items)
                 {
                     if (item.Contains(key))
                     {
-                        tmp3.Add(item);
+                        matches.Add(item);
                     }
                 }
             }
-            Items = tmp3;
+            Items = matches;
             return this;
         }
 
@@ -264,13 +264,13 @@ namespace frsip_plugin_for_2016
             if (file != null && file != "")
             {
                 // A response whose count is 0 is ignored even if the list has entries.
-                FrsipContactList tmp = JsonConvert.DeserializeObject<FrsipContactList>(file);
+                FrsipContactList contacts = JsonConvert.DeserializeObject<FrsipContactList>(file);
 
-                if (tmp == null || tmp.count == 0)
+                if (contacts == null || contacts.count == 0)
                 {
                     return;
                 }
-                foreach (Dictionary<string, string> item in tmp.list)
+                foreach (Dictionary<string, string> item in contacts.list)
                 {
                     ContactData dataItem = new ContactData(item);
                     this.Items.Add(dataItem);

@@ -77,7 +77,6 @@ namespace frsip_plugin_for_2016
         /// </summary>
         public string GetCustomUI(string ribbonID)
         {
-            string xml = string.Empty;
             switch (ribbonID)
             {
                 case "Microsoft.Outlook.Explorer":
@@ -89,7 +88,7 @@ namespace frsip_plugin_for_2016
                 case "Microsoft.Outlook.Contact":
                     return Properties.Resources.Explorer;
                 default:
-                    return string.Empty;;
+                    return string.Empty;
             }
         }
 
@@ -210,8 +209,7 @@ namespace frsip_plugin_for_2016
                 Outlook.Selection ins_selection = (control.Context as Outlook.Explorer).Selection;
                 // Takes the Word selection from the first selected item's inspector, so only text
                 // highlighted in that item is scanned.
-                string find = ins_selection[1].GetInspector.WordEditor.Application.Selection.Text;
-                items_body = find;
+                items_body = ins_selection[1].GetInspector.WordEditor.Application.Selection.Text;
             }
             else if (control.Context is Outlook.Inspector)
             {
@@ -310,13 +308,8 @@ namespace frsip_plugin_for_2016
                 // offered.
                 if (number != "")
                 {
-                    string phoneNum = number;
-
-                    if (phoneNum != null && phoneNum != "")
-                    {
-                        callNumberList.Add(phoneNum);
-                        callNumberName.Add(ThisAddIn.phoneNumberShortNames[i]);
-                    }
+                    callNumberList.Add(number);
+                    callNumberName.Add(ThisAddIn.phoneNumberShortNames[i]);
                 }
             }
         }
@@ -386,40 +379,40 @@ namespace frsip_plugin_for_2016
 
         private void Update_Text(object sender, EventArgs e)
         {
-            Button tb = (Button)sender;
-            textBox1.Text = tb.Name;
-            textBox1.SelectionStart = tb.Name.Length;
-            textBox1.Tag = ((Button)sender).Tag;
+            Button btn = (Button)sender;
+            textBox1.Text = btn.Name;
+            textBox1.SelectionStart = btn.Name.Length;
+            textBox1.Tag = btn.Tag;
         }
 
         private void Btn_Hover(object sender, EventArgs e)
         {
-            Button tb = (Button)sender;
-            ((NumBtnInfo)tb.Tag).Mouse_entered = true;
-            tb.BackColor = Color.FromArgb(240, 252, 253);
-            tb.ForeColor = Color.FromArgb(253, 254, 254);
-            tb.Refresh();
+            Button btn = (Button)sender;
+            ((NumBtnInfo)btn.Tag).Mouse_entered = true;
+            btn.BackColor = Color.FromArgb(240, 252, 253);
+            btn.ForeColor = Color.FromArgb(253, 254, 254);
+            btn.Refresh();
         }
 
         private void Btn_Mouse_Leave(object sender, EventArgs e)
         {
-            Button tb = (Button)sender;
-            ((NumBtnInfo)tb.Tag).Mouse_entered = false;
-            tb.BackColor = Color.FromArgb(253, 254, 254);
-            tb.Refresh();
+            Button btn = (Button)sender;
+            ((NumBtnInfo)btn.Tag).Mouse_entered = false;
+            btn.BackColor = Color.FromArgb(253, 254, 254);
+            btn.Refresh();
         }
 
     
         private void Btn_Call_Hover(object sender, EventArgs e)
         {
-            Button tb = (Button)sender;
-            tb.Image = Properties.Resources.Outlook_Plugin_Phone_Icon_small_hover;
+            Button btn = (Button)sender;
+            btn.Image = Properties.Resources.Outlook_Plugin_Phone_Icon_small_hover;
         }
 
         private void Btn_Call_Mouse_Leave(object sender, EventArgs e)
         {
-            Button tb = (Button)sender;
-            tb.Image = Properties.Resources.Outlook_Plugin_Phone_Icon_small;
+            Button btn = (Button)sender;
+            btn.Image = Properties.Resources.Outlook_Plugin_Phone_Icon_small;
         }
 
         private void Enter_Down(object sender, KeyEventArgs e)
@@ -602,7 +595,7 @@ namespace frsip_plugin_for_2016
                 btn.Click += new EventHandler(Update_Text);
                 btn.MouseEnter += new EventHandler(Btn_Hover);
                 btn.MouseLeave += new EventHandler(Btn_Mouse_Leave);
-                btn.Paint += new PaintEventHandler(this.Button2_Paint);
+                btn.Paint += new PaintEventHandler(this.NumBtn_Paint);
                 form1.Controls.Add(btn);
                 // When numbers were supplied, the first one is preloaded into the edit box along
                 // with its info, so Call places it at once.
@@ -694,7 +687,7 @@ namespace frsip_plugin_for_2016
         private void Addtocontactbtn_Click(object sender, EventArgs e)
         {
             Button btn = (Button)sender;
-            ((Form)btn.Parent).Tag = ((NumBtnInfo)((Button)sender).Tag).Number;
+            ((Form)btn.Parent).Tag = ((NumBtnInfo)btn.Tag).Number;
             ((Form)btn.Parent).Close();
         }
 
@@ -703,7 +696,7 @@ namespace frsip_plugin_for_2016
         /// the number name over the number. Selected-text rows show a fixed prompt. Recent rows
         /// show the caller name on the left and the number name over the number on the right.
         /// </summary>
-        private void Button2_Paint(object sender, PaintEventArgs e)
+        private void NumBtn_Paint(object sender, PaintEventArgs e)
         {
             var info = (NumBtnInfo)((Button)sender).Tag;
             Button btn = (Button)sender;

@@ -219,8 +219,7 @@ namespace frsip_plugin_for_2016
             {
                 if (!row.IsNewRow)
                 {
-                    Attendee a = new Attendee(row);
-                    Attendee.Add(a);
+                    Attendee.Add(new Attendee(row));
                 }
             }
         }
@@ -230,7 +229,7 @@ namespace frsip_plugin_for_2016
             form.MeetingId.Text = Id;
             // The server username is mapped back to its display label; an unknown or empty
             // Organizer, as in default data, leaves the box empty.
-            form.username.Text = options.usernamemap1.ContainsKey(Organizer) ? options.usernamemap1[Organizer] : "";
+            form.username.Text = options.usernamelabelmap.ContainsKey(Organizer) ? options.usernamelabelmap[Organizer] : "";
             form.confname.Text = Name;
             // Server times arrive as "yyyy-MM-dd HH:mm:ss" in server time and are turned back into
             // local time for display, the reverse of Save. Default data has no times and starts
@@ -268,15 +267,15 @@ namespace frsip_plugin_for_2016
                     form.CallTo.SelectedIndex = 1;
                     // Each lookup goes from the server value to its display label and throws if
                     // the value is not in the current options.
-                    ConfRoom = options.conferencemap1[conference];
+                    ConfRoom = options.conferencelabelmap[conference];
                     break;
                 case "Number":
                     form.CallTo.SelectedIndex = 2;
-                    ConfRoom = options.guestallownumbermap1[guestallownumber];
+                    ConfRoom = options.guestallownumberlabelmap[guestallownumber];
                     break;
                 case "SFBGatewayVMR":
                     form.CallTo.SelectedIndex = 3;
-                    ConfRoom = options.sfbgatewayvmrmap1[sfbgatewayvmr];
+                    ConfRoom = options.sfbgatewayvmrlabelmap[sfbgatewayvmr];
                     break;
             }
             form.confroomlist.Text = ConfRoom;
@@ -358,19 +357,19 @@ namespace frsip_plugin_for_2016
         [JsonIgnore]
         public Dictionary<string, string> usernamemap;
         [JsonIgnore]
-        public Dictionary<string, string> usernamemap1;
+        public Dictionary<string, string> usernamelabelmap;
         [JsonIgnore]
         public Dictionary<string, string> conferencemap;
         [JsonIgnore]
-        public Dictionary<string, string> conferencemap1;
+        public Dictionary<string, string> conferencelabelmap;
         [JsonIgnore]
         public Dictionary<string, string> guestallownumbermap;
         [JsonIgnore]
-        public Dictionary<string, string> guestallownumbermap1;
+        public Dictionary<string, string> guestallownumberlabelmap;
         [JsonIgnore]
         public Dictionary<string, string> sfbgatewayvmrmap;
         [JsonIgnore]
-        public Dictionary<string, string> sfbgatewayvmrmap1;
+        public Dictionary<string, string> sfbgatewayvmrlabelmap;
 
         /// <summary>
         /// Each option row is [server value, label]. The returned map goes label to value, and the
@@ -396,10 +395,10 @@ namespace frsip_plugin_for_2016
 
         public void ToMap()
         {
-            usernamemap = tomap(username, ref usernamemap1);
-            conferencemap = tomap(conference, ref conferencemap1);
-            guestallownumbermap = tomap(guestallownumber, ref guestallownumbermap1);
-            sfbgatewayvmrmap = tomap(sfbgatewayvmr, ref sfbgatewayvmrmap1);
+            usernamemap = tomap(username, ref usernamelabelmap);
+            conferencemap = tomap(conference, ref conferencelabelmap);
+            guestallownumbermap = tomap(guestallownumber, ref guestallownumberlabelmap);
+            sfbgatewayvmrmap = tomap(sfbgatewayvmr, ref sfbgatewayvmrlabelmap);
         }
 
         /// <summary>
@@ -545,8 +544,7 @@ namespace frsip_plugin_for_2016
         {
             if (meetingID != "")
             {
-                string FormData = "";
-                string s = frSIPManager.RestfulGet("/RESTful/index.php/virtualmeeting/virtualmeeting/" + meetingID, FormData);
+                string s = frSIPManager.RestfulGet("/RESTful/index.php/virtualmeeting/virtualmeeting/" + meetingID, "");
                 if (s == "")
                 {
                     /* Failed server, create default data */
@@ -675,9 +673,8 @@ namespace frsip_plugin_for_2016
         public MeetingResult RemoveMeeting()
         {
             MeetingResult mr = new MeetingResult();
-            string FormData = "";
             string url = "/RESTful/index.php/v1/delete/virtualmeeting/virtualmeeting/" + meetingID;
-            string response = frSIPManager.RestfulPost(url, FormData);
+            string response = frSIPManager.RestfulPost(url, "");
             if (response == "" || frSIPManager.RestfulErrMsg != "")
             {
                 mr.fail = true;

@@ -21,7 +21,7 @@ namespace frsip_plugin_for_2016
         // check phone number format
         public static string CheckPhoneNumber(string number)
         {
-            string normalNumber = number;
+            string normalNumber;
 
             if (Regex.Match(number, @"^[+]{0,1}[0-9 -]*[0-9]$").Success == true ||
                 Regex.Match(number, @"^[(][0-9]{0,7}[)][0-9 -]*[0-9]$").Success == true ||
@@ -42,7 +42,7 @@ namespace frsip_plugin_for_2016
         // check phone number
         public static bool isSMSNumber(string number)
         {
-            bool ret = false;
+            bool ret;
 
             if (Regex.Match(number, @"^[+][0-9 -]*[0-9]$").Success == true ||
                 Regex.Match(number, @"^[(][0-9]{1,7}[)][0-9 -]*[0-9]$").Success == true ||
@@ -176,7 +176,6 @@ namespace frsip_plugin_for_2016
                     using (var stream = (ex as WebException).Response)
                     {
                         string err = "";
-                        var response = (System.Net.HttpWebResponse)stream;
                         using (var data = stream.GetResponseStream())
                         using (var reader = new StreamReader(data))
                         {
@@ -226,7 +225,6 @@ namespace frsip_plugin_for_2016
                     using (var stream = (ex as WebException).Response)
                     {
                         string err = "";
-                        var response = (System.Net.HttpWebResponse)stream;
                         using (var data = stream.GetResponseStream())
                         using (var reader = new StreamReader(data))
                         {
